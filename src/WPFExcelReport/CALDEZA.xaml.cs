@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Microsoft.Live.Controls;
 using Microsoft.Live;
 using System.Threading;
 using System.Threading.Tasks;
@@ -14,19 +13,11 @@ using ReflectionStudio.Core;
 using System.Data;
 using System.Data.Linq;
 using System.Data.OleDb;
-using WPFExcelReport.Properties;
-using ExcelX.ExcelLib;
 using System.Data.SqlClient;
 using System.IO;
 using System.Threading;
-using MINTEX;
-using IntexDB;
 using INTEX.DataBase;
-using INTEX.DataBase.Tools;
-using INTEXTECH;
-using Microsoft.Live.Desktop;
 using PelneTra;
-using BATCHVKVV;
 using System.Windows.Forms;
 
 
@@ -116,7 +107,6 @@ namespace WPFExcelReport
         private INTEXDBC INTEXDBC;
 
         public DataSet SetExt;
-        private BATCHVKVV m_wintex;
 
         public System.Data.OracleClient.OracleCommand orlReadCommand = new System.Data.OracleClient.OracleCommand();
         public SETINTEXDB SetData
@@ -141,7 +131,6 @@ namespace WPFExcelReport
         private DataSet SetMap = null;
         private CALDEZAData m_Data, m_DataX;
         private DataRow dwUI;
-        private ExcelX.ExcelLib.ExcelAgent m_exAgent;
         #endregion
         public CALDEZA()
         {

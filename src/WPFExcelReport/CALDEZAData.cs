@@ -1,4 +1,3 @@
-using MINTEXDB;
 
 using INTEX.DataBase.CE;
 using System;
@@ -14,29 +13,20 @@ using System.IO;
 using System.IO.Compression;
 
 using Intex;
-using Intex.Internal;
-using Intex.Internal.Tools;
-using Intex.Sockets;
 
 using System.Windows.Controls;
 using System.Windows.Forms;
 
 
-using ReflectionStudio.Infrastructure.Managers;
-using ReflectionStudio.Infrastructure.ServiceProxies;
-using ReflectionStudio.UI.ViewModels;
-using ReflectionStudio.BO.Entities;
 using ReflectionStudio.Core.Events;
 
 using INTEX.DataBase;
-using INTEX.Tools;
 
 using Microsoft.Live;
 using Intex.Tools;
 
 using System.Data.SqlTypes;
 using System.Data.SQLite;
-using INTEX.DataBase.Tools;
 
 namespace WPFExcelReport
 {
@@ -89,7 +79,6 @@ namespace WPFExcelReport
 
         
 
-        Intex.Tools.Convert2Intex Convert2Intex;
 
         private DataRow dwIntexStd = null;
         public System.Data.DataSet SetExt;
