@@ -638,7 +638,6 @@ namespace WPFExcelReport
                                     }
                                     else
                                     {
-                                        System.IO.File.Delete(inputPath);
                                         //remove the .ITX
                                         System.IO.File.Move(inputPath, inputPath.Replace(".ITX",""));
                                     }
