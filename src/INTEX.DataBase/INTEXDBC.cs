@@ -41,56 +41,57 @@ namespace INTEX.DataBase
 
         public XDocument QueryVAFARBEN(string dbpath, DataRow row, out DataTable tb, string COMMITPARA, bool UseCacheData)
         {
-            return Query("VAFARBEN", "SELECT VAFMANDANT, VAFKOLL, VAFART, VAFBEZ FROM VAFARBEN"
-                + " WHERE VAFMANDANT = :VAAMANDANT AND VAFKOLL = :VAAKOLL AND VAFART = :VAAART", row, out tb);
+            return QueryArticle("VAFARBEN", "VAF", row, out tb);
         }
 
         public XDocument QueryWASTAMM(string dbpath, DataRow row, out DataTable tb, string COMMITPARA, bool UseCacheData)
         {
-            return Query("WASTAMM", "SELECT WAMANDANT, WAKOLL, WAART, WABEZ FROM WASTAMM"
-                + " WHERE WAMANDANT = :VAAMANDANT AND WAKOLL = :VAAKOLL AND WAART = :VAAART", row, out tb);
+            return QueryArticle("WASTAMM", "WA", row, out tb);
         }
 
         public XDocument QueryWAFARBEN(string dbpath, DataRow row, out DataTable tb, string COMMITPARA, bool UseCacheData)
         {
-            return Query("WAFARBEN", "SELECT WAFMANDANT, WAFKOLL, WAFART, WAFBEZ FROM WAFARBEN"
-                + " WHERE WAFMANDANT = :VAAMANDANT AND WAFKOLL = :VAAKOLL AND WAFART = :VAAART", row, out tb);
+            return QueryArticle("WAFARBEN", "WAF", row, out tb);
         }
 
         public XDocument QueryGSDAT(string dbpath, DataRow row, out DataTable tb, string COMMITPARA, bool UseCacheData)
         {
-            return Query("GSDAT", "SELECT GDMANDANT, GDKOLL, GDART, GDBEZ FROM GSDAT"
-                + " WHERE GDMANDANT = :VAAMANDANT AND GDKOLL = :VAAKOLL AND GDART = :VAAART", row, out tb);
+            return QueryArticle("GSDAT", "GD", row, out tb);
         }
 
         public XDocument QueryGSCOLOR(string dbpath, DataRow row, out DataTable tb, string COMMITPARA, bool UseCacheData)
         {
-            return Query("GSCOLOR", "SELECT GSCMANDANT, GSCKOLL, GSCART, GSCBEZ FROM GSCOLOR"
-                + " WHERE GSCMANDANT = :VAAMANDANT AND GSCKOLL = :VAAKOLL AND GSCART = :VAAART", row, out tb);
+            return QueryArticle("GSCOLOR", "GSC", row, out tb);
         }
 
         public XDocument QueryVKKOPF(string dbpath, DataRow row, out DataTable tb, string COMMITPARA, bool UseCacheData)
         {
-            return Query("VKKOPF", "SELECT VKKMANDANT, VKKKOLL, VKKART, VKKBEZ FROM VKKOPF"
-                + " WHERE VKKMANDANT = :VAAMANDANT AND VKKKOLL = :VAAKOLL AND VKKART = :VAAART", row, out tb);
+            return QueryArticle("VKKOPF", "VKK", row, out tb);
         }
 
         public XDocument QueryVKPOS(string dbpath, DataRow row, out DataTable tb, string COMMITPARA, bool UseCacheData)
         {
-            return Query("VKPOS", "SELECT VKPMANDANT, VKPKOLL, VKPART, VKPBEZ FROM VKPOS"
-                + " WHERE VKPMANDANT = :VAAMANDANT AND VKPKOLL = :VAAKOLL AND VKPART = :VAAART", row, out tb);
+            return QueryArticle("VKPOS", "VKP", row, out tb);
         }
 
         public XDocument QueryWBDAT(string dbpath, DataRow row, out DataTable tb, string COMMITPARA, bool UseCacheData)
         {
-            return Query("WBDAT", "SELECT WBMANDANT, WBKOLL, WBART, WBBEZ FROM WBDAT"
-                + " WHERE WBMANDANT = :VAAMANDANT AND WBKOLL = :VAAKOLL AND WBART = :VAAART", row, out tb);
+            return QueryArticle("WBDAT", "WB", row, out tb);
         }
 
         public XDocument QueryABPOS(string dbpath, DataRow row, out DataTable tb, string COMMITPARA, bool UseCacheData)
         {
-            return Query("ABPOS", "SELECT ABPMANDANT, ABPKOLL, ABPART, ABPBEZ FROM ABPOS"
-                + " WHERE ABPMANDANT = :VAAMANDANT AND ABPKOLL = :VAAKOLL AND ABPART = :VAAART", row, out tb);
+            return QueryArticle("ABPOS", "ABP", row, out tb);
+        }
+
+        /// <summary>
+        /// Reads the rows of the VAART row's article from an article's table, whose columns
+        /// carry the prefix given.
+        /// </summary>
+        private XDocument QueryArticle(string table, string prefix, DataRow row, out DataTable tb)
+        {
+            return Query(table, "SELECT " + prefix + "MANDANT, " + prefix + "KOLL, " + prefix + "ART, " + prefix + "BEZ FROM " + table
+                + " WHERE " + prefix + "MANDANT = :VAAMANDANT AND " + prefix + "KOLL = :VAAKOLL AND " + prefix + "ART = :VAAART", row, out tb);
         }
 
         /// <summary>

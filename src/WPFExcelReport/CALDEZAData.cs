@@ -1,4 +1,3 @@
-
 using INTEX.DataBase.CE;
 using System;
 using System.Collections.Generic;
