@@ -1,6 +1,7 @@
 using System;
 using System.Data.SqlServerCe;
 using System.IO;
+using System.Linq;
 
 namespace INTEX.DataBase.CE
 {
@@ -34,10 +35,14 @@ namespace INTEX.DataBase.CE
             Connection.Open();
             try
             {
-                using (var cmd = Connection.CreateCommand())
+                // One statement a command, as SQL Server Compact runs them.
+                foreach (string statement in schema.Split(';').Where(s => s.Trim().Length > 0))
                 {
-                    cmd.CommandText = schema;
-                    cmd.ExecuteNonQuery();
+                    using (var cmd = Connection.CreateCommand())
+                    {
+                        cmd.CommandText = statement;
+                        cmd.ExecuteNonQuery();
+                    }
                 }
             }
             finally
