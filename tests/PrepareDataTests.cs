@@ -54,6 +54,7 @@ namespace Tests
             data.GetData("SDF", false);
 
             AssertPhoneDatabases(".sdf", Prefixes.Keys);
+            Assert.Empty(Query(PhoneDB + "s00K1G200.sdf", "SELECT VAKKOLL FROM VAKOLL"));
         }
 
         [Fact]

@@ -197,6 +197,7 @@ namespace WPFExcelReport
                     LiveOperationResult meResult = await this.LiveClient.GetAsync("me");
                     dynamic me = meResult.Result;
                     LiveDownloadOperationResult pictureResult = await this.LiveClient.DownloadAsync("me/picture");
+                    pictureResult.Stream.Dispose();
                     // m_Data is created in SetUp, so this needs SetUp to have run first.
                     this.m_Data.LiveClient = this.LiveClient;
                 }
@@ -262,7 +263,8 @@ namespace WPFExcelReport
 
         private void btnUpload_Click(object sender, RoutedEventArgs e)
         {
-
+            // The upload needs a signed-in client, so nothing happens before login.
+            if (LiveClient == null) return;
             if (m_Data.LiveClient == null) m_Data.LiveClient = LiveClient;
             m_Data.UploadZip("C:\\IntexReport\\MINTEX");
         }

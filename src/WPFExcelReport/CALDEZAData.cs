@@ -133,7 +133,8 @@ namespace WPFExcelReport
             bool UseCacheData = true;
             // The master database holds the shared tables: collections, articles, customers and
             // suppliers. The file is created only when it is missing, so existing data is kept and
-            // mapped onto.
+            // mapped onto. The loop below points dbcon at each article's file, so it is reset here.
+            dbcon = @"Data Source=|DataDirectory|C:\IntexReport\MINTEX\PhoneDB\MINTEXDB\mintexdb.sdf";
             MINTEXDB = new INTEX.DataBase.CE.MINTEXDB(dbcon);
             if (!System.IO.File.Exists(MINTEXDB.Connection.DataSource))
             {
@@ -621,11 +622,17 @@ namespace WPFExcelReport
                                     ms.SetLength(file.Length);
                                     file.Read(ms.GetBuffer(), 0, (int)file.Length);
                                 }
-                                // The counter covers only the awaited upload. A failure inside the
-                                // await skips the decrement.
+                                // The counter covers only the awaited upload, failed ones included.
                                 running++;
-                                LiveOperationResult result = await LiveClient.UploadAsync(sizeer, skypefilename, ms, OverwriteOption.Overwrite);
-                                running--;
+                                LiveOperationResult result;
+                                try
+                                {
+                                    result = await LiveClient.UploadAsync(sizeer, skypefilename, ms, OverwriteOption.Overwrite);
+                                }
+                                finally
+                                {
+                                    running--;
+                                }
                                 /* if no error */
                                 if (result.Error == null)
                                 {
