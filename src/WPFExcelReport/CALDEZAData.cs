@@ -144,8 +144,8 @@ namespace WPFExcelReport
             XDocument xdoc = null;
             DataTable VAKOLL = null;
             DataTable VAART = null;
-            DataTable WAFARBEN = null;
-            DataTable WASTAMM = null;
+            DataTable KDSTAMM = null;
+            DataTable LIEFDAT = null;
             DataTable SPDEMO = null;
             EventDispatcher.Instance.RaiseStatus("Start MobileDB", StatusEventType.Start);
 
@@ -160,11 +160,11 @@ namespace WPFExcelReport
             MINTEXDB.DBMapper.MapFinal(xdoc, updateflag);
 
             EventDispatcher.Instance.RaiseStatus("QueryKDSTAMM", StatusEventType.Update);
-            xdoc = INTEXDBC.QueryKDSTAMM(dbpath, null, out WAFARBEN, COMMITPARA, UseCacheData);
+            xdoc = INTEXDBC.QueryKDSTAMM(dbpath, null, out KDSTAMM, COMMITPARA, UseCacheData);
             MINTEXDB.DBMapper.MapFinal(xdoc, updateflag);
 
             EventDispatcher.Instance.RaiseStatus("QueryLIEFDAT", StatusEventType.Update);
-            xdoc = INTEXDBC.QueryLIEFDAT(dbpath, null, out WASTAMM, COMMITPARA, UseCacheData);
+            xdoc = INTEXDBC.QueryLIEFDAT(dbpath, null, out LIEFDAT, COMMITPARA, UseCacheData);
             MINTEXDB.DBMapper.MapFinal(xdoc, updateflag);
 
             // With no article table there are no per-article databases to build, so the method
@@ -300,8 +300,8 @@ namespace WPFExcelReport
             XDocument xdoc = null;
             DataTable VAKOLL = null;
             DataTable VAART = null;
-            DataTable WAFARBEN = null;
-            DataTable WASTAMM = null;
+            DataTable KDSTAMM = null;
+            DataTable LIEFDAT = null;
             DataTable SPDEMO = null;
             EventDispatcher.Instance.RaiseStatus("Start MobileDB", StatusEventType.Start);
 
@@ -315,12 +315,12 @@ namespace WPFExcelReport
             MergeTable(db, VAART);
 
             EventDispatcher.Instance.RaiseStatus("QueryKDSTAMM", StatusEventType.Update);
-            xdoc = INTEXDBC.QueryKDSTAMM(dbpath, null, out WAFARBEN, COMMITPARA, UseCacheData);
-            MergeTable(db, WAFARBEN);
+            xdoc = INTEXDBC.QueryKDSTAMM(dbpath, null, out KDSTAMM, COMMITPARA, UseCacheData);
+            MergeTable(db, KDSTAMM);
 
             EventDispatcher.Instance.RaiseStatus("QueryLIEFDAT", StatusEventType.Update);
-            xdoc = INTEXDBC.QueryLIEFDAT(dbpath, null, out WASTAMM, COMMITPARA, UseCacheData);
-            MergeTable(db, WASTAMM);
+            xdoc = INTEXDBC.QueryLIEFDAT(dbpath, null, out LIEFDAT, COMMITPARA, UseCacheData);
+            MergeTable(db, LIEFDAT);
 
             // There is no null check on VAART here, so the articles query must return a table.
             foreach (DataRow itemRow in VAART.Rows)
