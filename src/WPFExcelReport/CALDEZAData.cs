@@ -498,17 +498,17 @@ namespace WPFExcelReport
             jobQ = new Queue<KeyValuePair<string, string>>();
             try
             {
-                string[] sizeer = System.IO.Directory.GetDirectories(rootx);
-                foreach (var sizee in sizeer)
+                string[] directories = System.IO.Directory.GetDirectories(rootx);
+                foreach (var directory in directories)
                 {
                     // Only folders whose names end with "ZZContent" are scanned.
-                    if (sizee.EndsWith("ZZContent"))
+                    if (directory.EndsWith("ZZContent"))
                     {
-                        string[] files = System.IO.Directory.GetFiles(sizee);
+                        string[] files = System.IO.Directory.GetFiles(directory);
                         // This gives the remote folder name. For example
                         // "C:\IntexReport\MINTEX\ZZContent" with the default root gives
                         // "ZZContent".
-                        string  shortfolder = sizee.Replace(rootx + @"\", "");
+                        string  shortfolder = directory.Replace(rootx + @"\", "");
                         // The remote folder ID must be known before ExecuteJob looks it up with
                         // CheckFolderID.
                         await LiveClient.GetFolderID(shortfolder);
@@ -538,13 +538,13 @@ namespace WPFExcelReport
             jobQ = new Queue<KeyValuePair<string, string>>();
             try
             {
-                string[] sizeer = System.IO.Directory.GetDirectories(rootx);
-                foreach (var sizee in sizeer)
+                string[] directories = System.IO.Directory.GetDirectories(rootx);
+                foreach (var directory in directories)
                 {
-                    if (sizee.EndsWith("Pictures"))
+                    if (directory.EndsWith("Pictures"))
                     {
-                        string[] files = System.IO.Directory.GetFiles(sizee);
-                        string shortfolder = sizee.Replace(rootx + @"\", "");
+                        string[] files = System.IO.Directory.GetFiles(directory);
+                        string shortfolder = directory.Replace(rootx + @"\", "");
                         await LiveClient.GetFolderID(shortfolder);
                         foreach (var item in files)
                         {
@@ -605,17 +605,16 @@ namespace WPFExcelReport
                             try
                             {
                                 string filename = job.Key;
-                                string sz = job.Value;
+                                string shortfolder = job.Value;
                                 // The folder ID must already be cached by an earlier GetFolderID
                                 // or refresh for this short name.
-                                string sizeer = LiveClient.CheckFolderID(sz);
-                                string inputPath = filename;
+                                string folderID = LiveClient.CheckFolderID(shortfolder);
                                 MemoryStream ms = new MemoryStream();
-                                FileInfo fi = new FileInfo(inputPath);
+                                FileInfo fi = new FileInfo(filename);
                                 // The remote name drops the marker. For example
                                 // "mintexdb130000.zip.ITX" is uploaded as "mintexdb130000.zip".
-                                string skypefilename = fi.Name.Replace(".ITX", "");
-                                using (FileStream file = File.OpenRead(inputPath))
+                                string skydrivefilename = fi.Name.Replace(".ITX", "");
+                                using (FileStream file = File.OpenRead(filename))
                                 {
                                     // The whole file is read into memory before the upload starts,
                                     // so the local file is closed during the upload.
@@ -627,7 +626,7 @@ namespace WPFExcelReport
                                 LiveOperationResult result;
                                 try
                                 {
-                                    result = await LiveClient.UploadAsync(sizeer, skypefilename, ms, OverwriteOption.Overwrite);
+                                    result = await LiveClient.UploadAsync(folderID, skydrivefilename, ms, OverwriteOption.Overwrite);
                                 }
                                 finally
                                 {
@@ -638,14 +637,14 @@ namespace WPFExcelReport
                                 {
                                     if (!IsKeep)
                                     {
-                                        System.IO.File.Delete(inputPath);
+                                        System.IO.File.Delete(filename);
                                         //remove the .ITX
-                                        System.IO.File.Delete(inputPath + ".ITX");
+                                        System.IO.File.Delete(filename + ".ITX");
                                     }
                                     else
                                     {
                                         //remove the .ITX
-                                        System.IO.File.Move(inputPath, inputPath.Replace(".ITX",""));
+                                        System.IO.File.Move(filename, filename.Replace(".ITX",""));
                                     }
                                 }
                             }
