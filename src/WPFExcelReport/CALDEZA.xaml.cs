@@ -15,7 +15,6 @@ using System.Data.Linq;
 using System.Data.OleDb;
 using System.Data.SqlClient;
 using System.IO;
-using System.Threading;
 using INTEX.DataBase;
 using PelneTra;
 using System.Windows.Forms;

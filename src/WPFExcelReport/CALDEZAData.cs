@@ -181,7 +181,7 @@ namespace WPFExcelReport
                 // The key joins the trimmed mandant, collection and article values. For example
                 // "00", "K1 " and "A100" give "00K1A100", so padded and unpadded values share one
                 // file.
-                string prid = VAAMANDANT.Trim().ToString() + VAAKOLL.Trim().ToString() + VAAART.Trim().ToString();
+                string prid = VAAMANDANT.Trim() + VAAKOLL.Trim() + VAAART.Trim();
 
                 // dbcon is overwritten for each article, so after the loop it names the last
                 // article's file, not the master database.
@@ -329,7 +329,7 @@ namespace WPFExcelReport
                 string VAAARTST = itemRow["VAAARTST"].ToString();
                 string VAAKOLL = itemRow["VAAKOLL"].ToString();
                 string VAAART = itemRow["VAAART"].ToString();
-                string prid = VAAMANDANT.Trim().ToString() + VAAKOLL.Trim().ToString() + VAAART.Trim().ToString();
+                string prid = VAAMANDANT.Trim() + VAAKOLL.Trim() + VAAART.Trim();
 
                 // The file naming is the same as the SDF path, with an "s" prefix and the joined
                 // key, but with a .sqlite extension.
@@ -437,7 +437,7 @@ namespace WPFExcelReport
                 valueparam += "@" + colname + ",";
                 // One parameter per column is created once and reused for every row. Only its
                 // Value changes in the row loop.
-                cmd.Parameters.Add(new SQLiteParameter("@" + colname, (object)colname));
+                cmd.Parameters.Add(new SQLiteParameter("@" + colname, colname));
             }
 
             // The marker strips the trailing comma. For example "A,B," plus "***" becomes
