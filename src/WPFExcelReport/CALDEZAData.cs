@@ -146,7 +146,7 @@ namespace WPFExcelReport
             DataTable VAART = null;
             DataTable KDSTAMM = null;
             DataTable LIEFDAT = null;
-            DataTable SPDEMO = null;
+            DataTable tb = null;
             EventDispatcher.Instance.RaiseStatus("Start MobileDB", StatusEventType.Start);
 
             EventDispatcher.Instance.RaiseStatus("QueryVAKOLL", StatusEventType.Update);
@@ -195,7 +195,7 @@ namespace WPFExcelReport
                     }
                     //table VAFARBEN
                     EventDispatcher.Instance.RaiseStatus("QueryVAFARBEN", StatusEventType.Update);
-                    xdoc = INTEXDBC.QueryVAFARBEN(dbpath, itemRow, out SPDEMO, COMMITPARA, UseCacheData);
+                    xdoc = INTEXDBC.QueryVAFARBEN(dbpath, itemRow, out tb, COMMITPARA, UseCacheData);
                     db.DBMapper.MapFinal(xdoc, updateflag);
                     // Only statuses F and R get WASTAMM and WAFARBEN, and only G gets GSDAT and
                     // GSCOLOR. Any other status gets just the common tables.
@@ -206,43 +206,43 @@ namespace WPFExcelReport
                         case "F":
                         case "R":
                             EventDispatcher.Instance.RaiseStatus("QueryWASTAMM", StatusEventType.Update);
-                            xdoc = INTEXDBC.QueryWASTAMM(dbpath, itemRow, out SPDEMO, COMMITPARA, UseCacheData);
+                            xdoc = INTEXDBC.QueryWASTAMM(dbpath, itemRow, out tb, COMMITPARA, UseCacheData);
                             db.DBMapper.MapFinal(xdoc, updateflag);
 
                             EventDispatcher.Instance.RaiseStatus("QueryWAFARBEN", StatusEventType.Update);
-                            xdoc = INTEXDBC.QueryWAFARBEN(dbpath, itemRow, out SPDEMO, COMMITPARA, UseCacheData);
+                            xdoc = INTEXDBC.QueryWAFARBEN(dbpath, itemRow, out tb, COMMITPARA, UseCacheData);
                             db.DBMapper.MapFinal(xdoc, updateflag);
                             break;
                         //table GSBEZUG，GSCOLOR
                         //GDM
                         case "G":
                             EventDispatcher.Instance.RaiseStatus("QueryGSDAT", StatusEventType.Update);
-                            xdoc = INTEXDBC.QueryGSDAT(dbpath, itemRow, out SPDEMO, COMMITPARA, UseCacheData);
+                            xdoc = INTEXDBC.QueryGSDAT(dbpath, itemRow, out tb, COMMITPARA, UseCacheData);
                             db.DBMapper.MapFinal(xdoc, updateflag);
 
                             EventDispatcher.Instance.RaiseStatus("QueryGSCOLOR", StatusEventType.Update);
-                            xdoc = INTEXDBC.QueryGSCOLOR(dbpath, itemRow, out SPDEMO, COMMITPARA, UseCacheData);
+                            xdoc = INTEXDBC.QueryGSCOLOR(dbpath, itemRow, out tb, COMMITPARA, UseCacheData);
                             db.DBMapper.MapFinal(xdoc, updateflag);
                             break;
                     }
                     //table VKKOPF
                     EventDispatcher.Instance.RaiseStatus("QueryVKKOPF", StatusEventType.Update);
-                    xdoc = INTEXDBC.QueryVKKOPF(dbpath, itemRow, out SPDEMO, COMMITPARA, UseCacheData);
+                    xdoc = INTEXDBC.QueryVKKOPF(dbpath, itemRow, out tb, COMMITPARA, UseCacheData);
                     db.DBMapper.MapFinal(xdoc, updateflag);
 
                     //table VKPOS
                     EventDispatcher.Instance.RaiseStatus("QueryVKPOS", StatusEventType.Update);
-                    xdoc = INTEXDBC.QueryVKPOS(dbpath, itemRow, out SPDEMO, COMMITPARA, UseCacheData);
+                    xdoc = INTEXDBC.QueryVKPOS(dbpath, itemRow, out tb, COMMITPARA, UseCacheData);
                     db.DBMapper.MapFinal(xdoc, updateflag);
 
                     //table WBDAT
                     EventDispatcher.Instance.RaiseStatus("QueryWBDAT", StatusEventType.Update);
-                    xdoc = INTEXDBC.QueryWBDAT(dbpath, itemRow, out SPDEMO, COMMITPARA, UseCacheData);
+                    xdoc = INTEXDBC.QueryWBDAT(dbpath, itemRow, out tb, COMMITPARA, UseCacheData);
                     db.DBMapper.MapFinal(xdoc, updateflag);
 
                     //table ABPOS
                     EventDispatcher.Instance.RaiseStatus("QueryABPOS", StatusEventType.Update);
-                    xdoc = INTEXDBC.QueryABPOS(dbpath, itemRow, out SPDEMO, COMMITPARA, UseCacheData);
+                    xdoc = INTEXDBC.QueryABPOS(dbpath, itemRow, out tb, COMMITPARA, UseCacheData);
                     db.DBMapper.MapFinal(xdoc, updateflag);
 
                     // The database is disposed and finalizers run before the next article's file
@@ -302,7 +302,7 @@ namespace WPFExcelReport
             DataTable VAART = null;
             DataTable KDSTAMM = null;
             DataTable LIEFDAT = null;
-            DataTable SPDEMO = null;
+            DataTable tb = null;
             EventDispatcher.Instance.RaiseStatus("Start MobileDB", StatusEventType.Start);
 
             EventDispatcher.Instance.RaiseStatus("QueryVAKOLL", StatusEventType.Update);
@@ -343,10 +343,10 @@ namespace WPFExcelReport
                 {
                     //table VAFARBEN
                     EventDispatcher.Instance.RaiseStatus("QueryVAFARBEN", StatusEventType.Update);
-                    xdoc = INTEXDBC.QueryVAFARBEN(dbpath, itemRow, out SPDEMO, COMMITPARA, UseCacheData);
-                    // SPDEMO is reused for every per-article query. Each MergeTable call consumes
+                    xdoc = INTEXDBC.QueryVAFARBEN(dbpath, itemRow, out tb, COMMITPARA, UseCacheData);
+                    // tb is reused for every per-article query. Each MergeTable call consumes
                     // it before the next query replaces it.
-                    MergeTable(db2, SPDEMO);
+                    MergeTable(db2, tb);
 
                     switch (VAAARTST)
                     {
@@ -355,45 +355,45 @@ namespace WPFExcelReport
                         case "F":
                         case "R":
                             EventDispatcher.Instance.RaiseStatus("QueryWASTAMM", StatusEventType.Update);
-                            xdoc = INTEXDBC.QueryWASTAMM(dbpath, itemRow, out SPDEMO, COMMITPARA, UseCacheData);
-                            MergeTable(db2, SPDEMO);
+                            xdoc = INTEXDBC.QueryWASTAMM(dbpath, itemRow, out tb, COMMITPARA, UseCacheData);
+                            MergeTable(db2, tb);
 
                             EventDispatcher.Instance.RaiseStatus("QueryWAFARBEN", StatusEventType.Update);
-                            xdoc = INTEXDBC.QueryWAFARBEN(dbpath, itemRow, out SPDEMO, COMMITPARA, UseCacheData);
-                            MergeTable(db2, SPDEMO);
+                            xdoc = INTEXDBC.QueryWAFARBEN(dbpath, itemRow, out tb, COMMITPARA, UseCacheData);
+                            MergeTable(db2, tb);
                             break;
                         //table GSBEZUG，GSCOLOR
                         //GDM
                         case "G":
                             EventDispatcher.Instance.RaiseStatus("QueryGSDAT", StatusEventType.Update);
-                            xdoc = INTEXDBC.QueryGSDAT(dbpath, itemRow, out SPDEMO, COMMITPARA, UseCacheData);
-                            MergeTable(db2, SPDEMO);
+                            xdoc = INTEXDBC.QueryGSDAT(dbpath, itemRow, out tb, COMMITPARA, UseCacheData);
+                            MergeTable(db2, tb);
 
                             EventDispatcher.Instance.RaiseStatus("QueryGSCOLOR", StatusEventType.Update);
-                            xdoc = INTEXDBC.QueryGSCOLOR(dbpath, itemRow, out SPDEMO, COMMITPARA, UseCacheData);
-                            MergeTable(db2, SPDEMO);
+                            xdoc = INTEXDBC.QueryGSCOLOR(dbpath, itemRow, out tb, COMMITPARA, UseCacheData);
+                            MergeTable(db2, tb);
                             break;
                     }
 
                     //table VKKOPF
                     EventDispatcher.Instance.RaiseStatus("QueryVKKOPF", StatusEventType.Update);
-                    xdoc = INTEXDBC.QueryVKKOPF(dbpath, itemRow, out SPDEMO, COMMITPARA, UseCacheData);
-                    MergeTable(db2, SPDEMO);
+                    xdoc = INTEXDBC.QueryVKKOPF(dbpath, itemRow, out tb, COMMITPARA, UseCacheData);
+                    MergeTable(db2, tb);
 
                     //table VKPOS
                     EventDispatcher.Instance.RaiseStatus("QueryVKPOS", StatusEventType.Update);
-                    xdoc = INTEXDBC.QueryVKPOS(dbpath, itemRow, out SPDEMO, COMMITPARA, UseCacheData);
-                    MergeTable(db2, SPDEMO);
+                    xdoc = INTEXDBC.QueryVKPOS(dbpath, itemRow, out tb, COMMITPARA, UseCacheData);
+                    MergeTable(db2, tb);
 
                     //table WBDAT
                     EventDispatcher.Instance.RaiseStatus("QueryWBDAT", StatusEventType.Update);
-                    xdoc = INTEXDBC.QueryWBDAT(dbpath, itemRow, out SPDEMO, COMMITPARA, UseCacheData);
-                    MergeTable(db2, SPDEMO);
+                    xdoc = INTEXDBC.QueryWBDAT(dbpath, itemRow, out tb, COMMITPARA, UseCacheData);
+                    MergeTable(db2, tb);
 
                     //table ABPOS
                     EventDispatcher.Instance.RaiseStatus("QueryABPOS", StatusEventType.Update);
-                    xdoc = INTEXDBC.QueryABPOS(dbpath, itemRow, out SPDEMO, COMMITPARA, UseCacheData);
-                    MergeTable(db2, SPDEMO);
+                    xdoc = INTEXDBC.QueryABPOS(dbpath, itemRow, out tb, COMMITPARA, UseCacheData);
+                    MergeTable(db2, tb);
 
                     if (db2 != null)
                     {
