@@ -126,7 +126,6 @@ namespace WPFExcelReport
         public void PrepareData(bool SaveXML)
         {
 
-            string MandantID = "";
             string dbpath = root + @"\PhoneDB";
             string COMMITPARA = "LE";
             bool updateflag = true;
@@ -269,10 +268,8 @@ namespace WPFExcelReport
         public void PrepareData(string _dbtype, bool SaveXML)
         {
             dbtype = _dbtype;
-            string MandantID = "";
             string dbpath = root + @"\PhoneDB";
             string COMMITPARA = "LE";
-            bool updateflag = true;
             bool UseCacheData = true;
 
             string version = ";Version=3;";
@@ -427,7 +424,6 @@ namespace WPFExcelReport
             cmd.Connection = db;
             cmd.Transaction = txn;
 
-            string sql = "INSERT INTO " + tableschema + " ( ";
             string valuedef = "";
             string valueparam = "";
             foreach (System.Data.DataColumn col in tb.Columns)
@@ -447,7 +443,7 @@ namespace WPFExcelReport
             valueparam += "***";
             valueparam = valueparam.Replace(",***", "");
 
-            sql = "INSERT INTO " + tableschema + " ( " + valuedef + ") VALUES (" + valueparam + ")";
+            string sql = "INSERT INTO " + tableschema + " ( " + valuedef + ") VALUES (" + valueparam + ")";
 
             try
             {
@@ -486,7 +482,7 @@ namespace WPFExcelReport
             Intex.Tools.GZip.Compress(rootx + @"\PhoneDB", rootx + @"\ZZContent\", filename);
             // The .ITX suffix marks the archive as ready. UploadZip only queues files with that
             // suffix.
-            System.IO.File.Move(@rootx + @"\ZZContent\" + filename, @rootx + @"\ZZContent\" + filename + ".ITX");
+            System.IO.File.Move(rootx + @"\ZZContent\" + filename, rootx + @"\ZZContent\" + filename + ".ITX");
         }
 
         /// <summary>
